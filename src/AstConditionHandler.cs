@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Refractor.ReflectionEmit;
 
 namespace Refractor.Plugins.ILDecompiler
 {

@@ -12,7 +12,7 @@ namespace Refractor.Plugins.ILDecompiler
         private System.Collections.Hashtable _tfHash = new System.Collections.Hashtable();
         private System.Collections.Hashtable _fiHash = new System.Collections.Hashtable();
 
-        private List<Type> _tryTypeStash = new List<Type>();
+        private List<ExceptionHandlingClause> _tryTypeStash = new List<ExceptionHandlingClause>();
         private Stack<AstNode> _tryStack = new Stack<AstNode>();
 
 
@@ -91,9 +91,9 @@ namespace Refractor.Plugins.ILDecompiler
                         _mediator.HookHandler.AddHook(clause.TryOffset + clause.TryLength, new DHook(Hook_popTry), null, null);
                         _mediator.HookHandler.AddHook(clause.HandlerOffset + clause.HandlerLength, new DHook(Hook_popTry), null, null);
 
-                        // Inserting at the front makes the stash read back in reverse clause
-                        // order, and HandleTryCatch always takes index 0.
-                        _tryTypeStash.Insert(0, clause.CatchType);
+                        // Inserting at the front puts clauses that share a try start in reverse
+                        // clause order, so the outer one (listed last) is taken first there.
+                        _tryTypeStash.Insert(0, clause);
 
                         break;
                 }
@@ -161,10 +161,10 @@ namespace Refractor.Plugins.ILDecompiler
                 for (int i = 0; i < (int)val; i++)
                 {
                     object excepCheck = null;
-                    // Assumes one stash entry per counted catch clause; the stash is filled in
-                    // SetupTryHandlers and always emptied from the front.
-                    Type excepType = _tryTypeStash[0];
-                    _tryTypeStash.Remove(excepType);
+                    // Each try takes the first stashed clause that starts at this position.
+                    ExceptionHandlingClause excepClause = _tryTypeStash.Find(c => c.TryOffset == _mediator.SwitchHandler.Position);
+                    _tryTypeStash.Remove(excepClause);
+                    Type excepType = excepClause.CatchType;
 
                     // A catch type of object adds a null check, so that handler catches
                     // everything.

@@ -104,10 +104,10 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
                     List<string> typeKeyList = new List<string>();
                     foreach (System.Type t in asm.AsmRef.GetTypes())
                     {
-                        // Keyed by short name only, so two types with the same Name in one
-                        // assembly make Add throw.
-                        typeSortDict.Add(t.Name, t);
-                        typeKeyList.Add(t.Name);
+                        // Keyed by full name, which is unique in an assembly where the short
+                        // name is not (nested types such as A+<>c and B+<>c).
+                        typeSortDict.Add(t.FullName, t);
+                        typeKeyList.Add(t.FullName);
                     }
                     typeKeyList.Sort();
 
