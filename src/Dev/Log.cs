@@ -9,7 +9,7 @@ namespace Dev
     /// </summary>
     public class Log
     {
-        public static string FileName = "Dev.log";
+        private static string _fileName = "Dev.log";
         private static object _lockObj = new object();
 
         public static void ToFile(string str)
@@ -21,7 +21,7 @@ namespace Dev
         {
             lock (_lockObj)
             {
-                File.AppendAllText(FileName, str);
+                File.AppendAllText(_fileName, str);
             }
         }
     }
