@@ -135,6 +135,7 @@ namespace Refractor.Plugins.ILDecompiler
 
         private int CheckShortCircuit(int jumpTo, int idx)
         {
+            // idx is the state of the loop being built, not an earlier or enclosing one.
             BranchState bs = _stateStack[idx];
             // Only applies when the instruction two bytes before the target is 0x2B; the loop
             // start then moves back to the position saved by the while hook.
@@ -173,7 +174,7 @@ namespace Refractor.Plugins.ILDecompiler
             if (bs.Kind == BranchStateKind.IfState && bs.End > _mediator.SwitchHandler.Position - 2 && bs.Current > jumpTo)
             {
                 //WARNING: FROM HERE I assume there is an 'else'
-                jumpTo = CheckShortCircuit(jumpTo, 1);
+                jumpTo = CheckShortCircuit(jumpTo, 0);
 
                 bs.Kind = BranchStateKind.DoWhileState;
                 bs.Start = jumpTo;
@@ -189,9 +190,9 @@ namespace Refractor.Plugins.ILDecompiler
             }
             else
             {
-                jumpTo = CheckShortCircuit(jumpTo, 0);
-
                 bs = PushBranchState(BranchStateKind.DoWhileState, _mediator.SwitchHandler.Position, jumpTo, -1);
+                jumpTo = CheckShortCircuit(jumpTo, 0);
+                bs.Start = jumpTo;
 
                 _mediator.ConditionHandler.HandleCondition(jumpTo, bs, kind, AstNodeKind.LogicalAnd);
                 RipAndAdd(jumpTo, bs, _convertNextToWhile ? AstNodeKind.While : AstNodeKind.DoWhile);

@@ -25,8 +25,8 @@ namespace Refractor.Plugins.ILDecompiler
                 Log.ToFile("-----------------------------------------------------");
                 _mediator.Run(mi);                
                 Log.ToFileAppend("\n");
+                return _mediator.MethodRoot;
             }
-            return _mediator.MethodRoot;
             
         }
 

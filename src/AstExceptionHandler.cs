@@ -9,7 +9,6 @@ namespace Refractor.Plugins.ILDecompiler
         private System.Collections.Hashtable _trHash = new System.Collections.Hashtable();
         private System.Collections.Hashtable _caHash = new System.Collections.Hashtable();
 
-        private System.Collections.Hashtable _tfHash = new System.Collections.Hashtable();
         private System.Collections.Hashtable _fiHash = new System.Collections.Hashtable();
 
         private List<ExceptionHandlingClause> _tryTypeStash = new List<ExceptionHandlingClause>();
@@ -25,7 +24,6 @@ namespace Refractor.Plugins.ILDecompiler
             _trHash.Clear();
             _caHash.Clear();
 
-            _tfHash.Clear();
             _fiHash.Clear();
 
             _tryTypeStash.Clear();
@@ -43,7 +41,6 @@ namespace Refractor.Plugins.ILDecompiler
             _trHash.Clear();
             _caHash.Clear();
 
-            _tfHash.Clear();
             _fiHash.Clear();
 
             _tryTypeStash.Clear();
@@ -64,15 +61,17 @@ namespace Refractor.Plugins.ILDecompiler
 
                         // Counts clauses per offset because several handlers can share one try
                         // start; a try with two finally clauses at offset 10 stores 2, and two
-                        // nested nodes are opened there.
-                        if (_tfHash[clause.TryOffset] == null) _tfHash[clause.TryOffset] = 1;
-                        else _tfHash[clause.TryOffset] = (int)_tfHash[clause.TryOffset] + 1;
+                        // nested nodes are opened there. Catch clauses are counted in the same
+                        // table, so tries of both kinds that start together open in stash order.
+                        if (_trHash[clause.TryOffset] == null) _trHash[clause.TryOffset] = 1;
+                        else _trHash[clause.TryOffset] = (int)_trHash[clause.TryOffset] + 1;
 
                         if (_fiHash[clause.HandlerOffset] == null) _fiHash[clause.HandlerOffset] = 1;
                         else _fiHash[clause.HandlerOffset] = (int)_fiHash[clause.HandlerOffset] + 1;
 
                         _mediator.HookHandler.AddHook(clause.TryOffset + clause.TryLength, new DHook(Hook_popTry), null, null);
                         _mediator.HookHandler.AddHook(clause.HandlerOffset + clause.HandlerLength, new DHook(Hook_popTry), null, null);
+                        _tryTypeStash.Insert(0, clause);
                         break;
 
                     case ExceptionHandlingClauseOptions.Fault:
@@ -107,36 +106,15 @@ namespace Refractor.Plugins.ILDecompiler
         }
 
         /// <summary>
-        /// Called at each instruction position. The order matters: try/finally blocks are opened
-        /// before finally bodies, then try/catch blocks before catch bodies, so that every handler
-        /// pops the try node opened most recently.
+        /// Called at each instruction position. The order matters: finally bodies are opened, then
+        /// try blocks, outer first, then catch bodies, so that every handler pops the try node
+        /// opened most recently.
         /// </summary>
         public void HandleTryCatch()
         {
             object val;
             AstNode tryNode;
             AstNode body;
-
-            val = _tfHash[_mediator.SwitchHandler.Position];
-            if (val != null)
-            {
-                for (int i = 0; i < (int)val; i++)
-                {
-                    Dev.Log.ToFileAppend("F-T\t");
-                    tryNode = new AstNode(AstNodeKind.TryFinally);
-                    body = new AstNode(AstNodeKind.Block);
-
-                    tryNode.Add(body);
-
-                    _mediator.CurrentBlock.Add(tryNode);
-
-                    // The enclosing block is saved so the hook at the end of this try region can
-                    // restore it.
-                    _mediator.BlockStack.Push(_mediator.CurrentBlock);
-                    _mediator.CurrentBlock = body;
-                    _tryStack.Push(tryNode);
-                }
-            }
 
             val = _fiHash[_mediator.SwitchHandler.Position];
             if (val != null)
@@ -161,10 +139,13 @@ namespace Refractor.Plugins.ILDecompiler
                 for (int i = 0; i < (int)val; i++)
                 {
                     object excepCheck = null;
-                    // Each try takes the first stashed clause that starts at this position.
+                    // Each try takes the first stashed clause that starts at this position, so
+                    // the outer try opens first, whether it has a catch or a finally.
                     ExceptionHandlingClause excepClause = _tryTypeStash.Find(c => c.TryOffset == _mediator.SwitchHandler.Position);
                     _tryTypeStash.Remove(excepClause);
-                    Type excepType = excepClause.CatchType;
+                    bool isFinally = excepClause.Flags == ExceptionHandlingClauseOptions.Finally;
+                    if (isFinally) Dev.Log.ToFileAppend("F-T\t");
+                    Type excepType = isFinally ? typeof(object) : excepClause.CatchType;
 
                     // A catch type of object adds a null check, so that handler catches
                     // everything.
@@ -173,14 +154,16 @@ namespace Refractor.Plugins.ILDecompiler
                         excepCheck = excepType;
                     }
 
-                    tryNode = new AstNode(AstNodeKind.TryCatch);
+                    tryNode = new AstNode(isFinally ? AstNodeKind.TryFinally : AstNodeKind.TryCatch);
                     body = new AstNode(AstNodeKind.Block);
 
                     tryNode.Add(body);
-                    tryNode.Add(excepCheck);
+                    if (!isFinally) tryNode.Add(excepCheck);
 
                     _mediator.CurrentBlock.Add(tryNode);
 
+                    // The enclosing block is saved so the hook at the end of this try region can
+                    // restore it.
                     _mediator.BlockStack.Push(_mediator.CurrentBlock);
                     _mediator.CurrentBlock = body;
                     _tryStack.Push(tryNode);

@@ -61,7 +61,7 @@ namespace Refractor.Plugins.ILDecompiler
 
         /// <summary>
         /// Builds the tree for the selected method and shows its text; any failure goes to the log
-        /// and the previous text stays in the box.
+        /// and the previous method stays active, its text in the box.
         /// </summary>
         public void SetActiveItem(BaseItem item)
         {
@@ -69,7 +69,6 @@ namespace Refractor.Plugins.ILDecompiler
             {
                 try
                 {
-                    _activeItem = item as MethodItem;
                     MethodInfo mi = (item as MethodItem).MethodInfo;
 
                     AstBuilder ab = new AstBuilder();
@@ -78,6 +77,7 @@ namespace Refractor.Plugins.ILDecompiler
 
                     AstWalker aw = new AstWalker();
                     _activeItemText = aw.GetText(result);
+                    _activeItem = item as MethodItem;
                     rtbCode.Invoke(_clearText);
                     rtbCode.Invoke(_appendText, new object[] { _activeItemText });
                 }
@@ -110,7 +110,7 @@ namespace Refractor.Plugins.ILDecompiler
 
         private void btnReset_Click(object sender, EventArgs e)
         {
-            if (!Directory.Exists(TestPath)) return;
+            if (!Directory.Exists(TestPath) || _activeItem == null) return;
 
             string verPath = "Release";
             // The ID's part before the first colon is the assembly path; a name ending in
@@ -131,7 +131,7 @@ namespace Refractor.Plugins.ILDecompiler
 
         private void button1_Click(object sender, EventArgs e)
         {
-            if (!Directory.Exists(TestPath)) return;
+            if (!Directory.Exists(TestPath) || _activeItem == null) return;
 
             // Rebuilds and saves reference output for every method of the active method's type;
             // one failure is logged and the loop goes on.
@@ -140,9 +140,6 @@ namespace Refractor.Plugins.ILDecompiler
             {
                 try
                 {
-                    // Leaves the last processed method as the active item, so its text is what
-                    // Reset Test saves next.
-                    _activeItem = mi;
                     MethodInfo mii = mi.MethodInfo;
 
                     AstBuilder ab = new AstBuilder();
@@ -151,6 +148,9 @@ namespace Refractor.Plugins.ILDecompiler
 
                     AstWalker aw = new AstWalker();
                     _activeItemText = aw.GetText(result);
+                    // Leaves the last method built as the active item, so its text is what
+                    // Reset Test saves next.
+                    _activeItem = mi;
                     string verPath = "Release";
                     if (_activeItem.GetID().Split(':')[0].EndsWith("Debug.dll"))
                     {

@@ -339,7 +339,7 @@ namespace Refractor.Plugins.ILDecompiler
             _mediator.PositionHash[Position - 1] = anode;
         }
 
-        void HandleLocal(int idx)
+        void HandleLocal(int idx, int operandSize = 0)
         {
             AstNode anode = new AstNode(AstNodeKind.Assignment);
             // The node order is [local, value]. idx must be less than the number of entries in
@@ -349,9 +349,8 @@ namespace Refractor.Plugins.ILDecompiler
             _mediator.CurrentBlock.Add(anode);
 
             // stloc.0 to stloc.3 have no operand, so Position - 1 is the opcode byte. For stloc.s,
-            // the operand byte has already been read, so Position - 1 points at that operand byte
-            // instead.
-            _mediator.PositionHash[Position - 1] = anode;
+            // the operand byte has already been read, so operandSize steps back over it.
+            _mediator.PositionHash[Position - 1 - operandSize] = anode;
         }
 
         void HandleParam(int idx)
@@ -577,7 +576,7 @@ namespace Refractor.Plugins.ILDecompiler
 		{
             Dev.Log.ToFileAppend("Code=SFunc_0x13_stloc_s");
             byte idx = ReadByte();
-            HandleLocal(idx);
+            HandleLocal(idx, 1);
 		}
 
 		void SFunc_0x14_ldnull()
@@ -1641,16 +1640,22 @@ namespace Refractor.Plugins.ILDecompiler
 		void SFunc_0xA3_ldelem()
 		{
             Dev.Log.ToFileAppend("Code=SFunc_0xA3_ldelem");
+            int meta = ReadInt32();
+            Dev.Log.ToFile("InlineType:" + meta);
 		}
 
 		void SFunc_0xA4_stelem()
 		{
             Dev.Log.ToFileAppend("Code=SFunc_0xA4_stelem");
+            int meta = ReadInt32();
+            Dev.Log.ToFile("InlineType:" + meta);
         }
 
 		void SFunc_0xA5_unbox_any()
 		{
             Dev.Log.ToFileAppend("Code=SFunc_0xA5_unbox_any");
+            int meta = ReadInt32();
+            Dev.Log.ToFile("InlineType:" + meta);
 		}
 
 		void SFunc_0xB3_conv_ovf_i1()
@@ -2023,6 +2028,8 @@ namespace Refractor.Plugins.ILDecompiler
 		void MFunc_0x16_constrained_()
 		{
             Dev.Log.ToFileAppend("Code=MFunc_0x16_constrained_");
+            int meta = ReadInt32();
+            Dev.Log.ToFile("InlineType:" + meta);
 		}
 
 		void MFunc_0x17_cpblk()

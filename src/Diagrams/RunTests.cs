@@ -152,9 +152,9 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
 
         private void ExecTest(Type t, System.Reflection.MethodInfo mi)
         {
-            object obj = System.Activator.CreateInstance(t);
             try
             {
+                object obj = System.Activator.CreateInstance(t);
                 mi.Invoke(obj, null);
 
                 string text = "\tTest passed:" + t.Name + "\n";
@@ -163,8 +163,9 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
             catch (Exception ex)
             {
                 // Invoke wraps what the test throws in a TargetInvocationException, so the test's
-                // own message is read from InnerException.
-                string text = "\tTest failed:" + t.Name + "\n" + ex.InnerException.Message + "\n";
+                // own message is read from InnerException; an error that is not wrapped, such as a
+                // type that cannot be created, gives its own message.
+                string text = "\tTest failed:" + t.Name + "\n" + (ex.InnerException ?? ex).Message + "\n";
                 richTextBox1.Invoke(_appendText, new object[] { text });
             }
         }

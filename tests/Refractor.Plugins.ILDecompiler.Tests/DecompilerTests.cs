@@ -84,6 +84,10 @@ namespace Refractor.Plugins.ILDecompiler.Tests
                 "        V_1 = (V_1 + 1);\n" +
                 "    }\n" +
                 "    return V_0;\n", text);
+
+            // An if before a loop stays an if, whether the loop's test is one comparison or two.
+            Assert.Contains("    if ((a > 5))\n    {\n        this.Total = 1;\n    }\n", Text("IfThenLoop"));
+            Assert.Contains("    if ((a > 5))\n    {\n        this.Total = 1;\n    }\n", Text("IfThenAndLoop"));
         }
 
         [Fact]
@@ -106,6 +110,29 @@ namespace Refractor.Plugins.ILDecompiler.Tests
             string nested = Text("NestedTries");
             Assert.Contains("        catch (DivideByZeroException)\n        {\n            a = 1;", nested);
             Assert.Contains("    catch (ArgumentException)\n    {\n        a = 2;", nested);
+
+            Assert.Contains(
+                "    try\n" +
+                "    {\n" +
+                "        try\n" +
+                "        {\n" +
+                "            a = (a / 0);\n" +
+                "        }\n" +
+                "        finally\n" +
+                "        {\n" +
+                "            this.Total = 1;\n" +
+                "        }\n" +
+                "    }\n" +
+                "    catch (ArgumentException)\n", Text("FinallyInTry"));
+        }
+
+        [Fact]
+        public void TokenOperands_AreSkippedSoTheNextInstructionDecodes()
+        {
+            Assert.Contains("    V_0 = o;\n    this.Total = 2;\n", Text("Unbox"));
+            Assert.Contains("    this.Total = 3;\n    return V_0;\n", Text("Text"));
+            Assert.Contains("    this.Total = 4;\n    a;\n    return V_0;\n", Text("First"));
+            Assert.EndsWith("    v;\n}\n", Text("Put"));
         }
 
         [Fact]

@@ -64,6 +64,40 @@ namespace Refractor.Plugins.ILDecompiler.Tests
             catch (ArgumentException) { a = 2; }
             return a;
         }
+
+        public int FinallyInTry(int a)
+        {
+            try
+            {
+                try { a = a / 0; } finally { Total = 1; }
+            }
+            catch (ArgumentException) { a = 2; }
+            return a;
+        }
+
+        public int IfThenLoop(int a)
+        {
+            if (a > 5) { Total = 1; }
+            Total = Total + a;
+            while (a < 10) { a = a + 2; }
+            return a;
+        }
+
+        public int IfThenAndLoop(int a)
+        {
+            if (a > 5) { Total = 1; }
+            Total = Total + a;
+            while (a > 0 && a < 10) { a = a + 2; }
+            return a;
+        }
+
+        public int Unbox(object o) { int v = (int)o; Total = 2; return v; }
+
+        public string Text<T>(T v) { string s = v.ToString(); Total = 3; return s; }
+
+        public T First<T>(T[] a) { T x = a[0]; Total = 4; return x; }
+
+        public void Put<T>(T[] a, T v) { a[0] = v; Total = 5; }
     }
 
     /// <summary>
@@ -92,6 +126,24 @@ namespace Refractor.Plugins.ILDecompiler.Tests
         {
             Func<int, int> f = x => x * 2;
             throw new InvalidOperationException("expected " + f(2));
+        }
+    }
+
+    public class ArgumentTest
+    {
+        public void RunTest(int x)
+        {
+        }
+    }
+
+    public class NoDefaultConstructorTest
+    {
+        public NoDefaultConstructorTest(int x)
+        {
+        }
+
+        public void RunTest()
+        {
         }
     }
 }

@@ -95,6 +95,10 @@ namespace Refractor.Plugins.ILDecompiler.Tests
             viewer.SetActiveItem(new MethodItem(debugType, typeof(Fixture).GetMethod("Store")));
             reset.PerformClick();
             Assert.True(File.Exists(Path.Combine(_testPath, "Debug", "Fixture_Store.txt")));
+
+            Select("Shape", "Area");
+            reset.PerformClick();
+            Assert.False(File.Exists(Path.Combine(_testPath, "Release", "Shape_Area.txt")));
         }
 
         [Fact]
@@ -124,6 +128,8 @@ namespace Refractor.Plugins.ILDecompiler.Tests
             Assert.Contains("Checking:" + typeof(Fixture).Assembly.GetName().Name, text);
             Assert.Contains("\tTest passed:PassingTest", text);
             Assert.Contains("\tTest failed:FailingTest\nexpected 4", text);
+            Assert.Contains("\tTest failed:ArgumentTest\n", text);
+            Assert.Contains("\tTest failed:NoDefaultConstructorTest\n", text);
         }
     }
 }
