@@ -12,7 +12,7 @@ namespace Refractor.Plugins.ILDecompiler
         private List<BranchState> _stateStack = new List<BranchState>();
         private int _prevBlockCount;
         private bool _convertNextToWhile;
-        private int _convertPostion;
+        private int _convertPosition;
 
         public AstBranchHandler(AstMediator mediator)
             : base(mediator)
@@ -143,7 +143,7 @@ namespace Refractor.Plugins.ILDecompiler
             {
                 // A state whose node is not built yet is made a While by RipAndAdd instead.
                 if (bs.Node != null) bs.Node.Kind = AstNodeKind.While;
-                jumpTo = _convertPostion;
+                jumpTo = _convertPosition;
             }
             return jumpTo;
         }
@@ -221,7 +221,7 @@ namespace Refractor.Plugins.ILDecompiler
         private void Hook_whileEndBody(object o, object c)
         {
             _convertNextToWhile = true;
-            _convertPostion = (int)o;
+            _convertPosition = (int)o;
         }
 
         private void Hook_ifEndBody(object o, object c)
