@@ -31,7 +31,7 @@ namespace Refractor.Plugins.ILDecompiler
             this.rtbCode = new System.Windows.Forms.RichTextBox();
             this.btnReset = new System.Windows.Forms.Button();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnResetAll = new System.Windows.Forms.Button();
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -58,7 +58,7 @@ namespace Refractor.Plugins.ILDecompiler
             // 
             // panel1
             // 
-            this.panel1.Controls.Add(this.button1);
+            this.panel1.Controls.Add(this.btnResetAll);
             this.panel1.Controls.Add(this.btnReset);
             this.panel1.Dock = System.Windows.Forms.DockStyle.Left;
             this.panel1.Location = new System.Drawing.Point(0, 0);
@@ -66,15 +66,15 @@ namespace Refractor.Plugins.ILDecompiler
             this.panel1.Size = new System.Drawing.Size(80, 234);
             this.panel1.TabIndex = 5;
             // 
-            // button1
+            // btnResetAll
             // 
-            this.button1.Location = new System.Drawing.Point(5, 12);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(68, 56);
-            this.button1.TabIndex = 1;
-            this.button1.Text = "Reset All Tests for Class";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnResetAll.Location = new System.Drawing.Point(5, 12);
+            this.btnResetAll.Name = "btnResetAll";
+            this.btnResetAll.Size = new System.Drawing.Size(68, 56);
+            this.btnResetAll.TabIndex = 1;
+            this.btnResetAll.Text = "Reset All Tests for Class";
+            this.btnResetAll.UseVisualStyleBackColor = true;
+            this.btnResetAll.Click += new System.EventHandler(this.btnResetAll_Click);
             // 
             // AstViewer
             // 
@@ -96,6 +96,6 @@ namespace Refractor.Plugins.ILDecompiler
         private System.Windows.Forms.RichTextBox rtbCode;
         private System.Windows.Forms.Button btnReset;
         private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button btnResetAll;
     }
 }

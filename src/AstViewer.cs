@@ -129,7 +129,7 @@ namespace Refractor.Plugins.ILDecompiler
             _logView.LogStr("WRITTEN:" + fileName);
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnResetAll_Click(object sender, EventArgs e)
         {
             if (!Directory.Exists(TestPath) || _activeItem == null) return;
 

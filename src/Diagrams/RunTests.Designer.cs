@@ -28,20 +28,20 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
         /// </summary>
         private void InitializeComponent()
         {
-            this.richTextBox1 = new System.Windows.Forms.RichTextBox();
+            this.rtbResults = new System.Windows.Forms.RichTextBox();
             this.panel1 = new System.Windows.Forms.Panel();
             this.btnRunTests = new System.Windows.Forms.Button();
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 
-            // richTextBox1
+            // rtbResults
             // 
-            this.richTextBox1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.richTextBox1.Location = new System.Drawing.Point(0, 44);
-            this.richTextBox1.Name = "richTextBox1";
-            this.richTextBox1.Size = new System.Drawing.Size(426, 192);
-            this.richTextBox1.TabIndex = 0;
-            this.richTextBox1.Text = "";
+            this.rtbResults.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.rtbResults.Location = new System.Drawing.Point(0, 44);
+            this.rtbResults.Name = "rtbResults";
+            this.rtbResults.Size = new System.Drawing.Size(426, 192);
+            this.rtbResults.TabIndex = 0;
+            this.rtbResults.Text = "";
             // 
             // panel1
             // 
@@ -67,7 +67,7 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(426, 236);
-            this.Controls.Add(this.richTextBox1);
+            this.Controls.Add(this.rtbResults);
             this.Controls.Add(this.panel1);
             this.HideOnClose = true;
             this.Name = "RunTests";
@@ -79,7 +79,7 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
         }
 
         #endregion
-        private System.Windows.Forms.RichTextBox richTextBox1;
+        private System.Windows.Forms.RichTextBox rtbResults;
         private System.Windows.Forms.Panel panel1;
         private System.Windows.Forms.Button btnRunTests;
     }

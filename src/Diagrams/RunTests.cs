@@ -67,12 +67,12 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
 
         private void AppendText(string text)
         {
-            richTextBox1.AppendText(text);
+            rtbResults.AppendText(text);
         }
 
         private void ClearText()
         {
-            richTextBox1.Clear();
+            rtbResults.Clear();
         }
 
         private void ProjectBrowser_OnFilesChanged(object sender, EventArgs e)
@@ -98,7 +98,7 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
                 {
                     AssemblyItem asm = (AssemblyItem)bi;
                     string text = "Checking:" + asm.Name + "\n";
-                    richTextBox1.Invoke(_appendText, new object[] { text });
+                    rtbResults.Invoke(_appendText, new object[] { text });
 
                     Dictionary<string, System.Type> typeSortDict = new Dictionary<string, System.Type>();
                     List<string> typeKeyList = new List<string>();
@@ -158,7 +158,7 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
                 mi.Invoke(obj, null);
 
                 string text = "\tTest passed:" + t.Name + "\n";
-                richTextBox1.Invoke(_appendText, new object[] { text });
+                rtbResults.Invoke(_appendText, new object[] { text });
             }
             catch (Exception ex)
             {
@@ -166,7 +166,7 @@ namespace Refractor.Plugins.ILDecompiler.Diagrams
                 // own message is read from InnerException; an error that is not wrapped, such as a
                 // type that cannot be created, gives its own message.
                 string text = "\tTest failed:" + t.Name + "\n" + (ex.InnerException ?? ex).Message + "\n";
-                richTextBox1.Invoke(_appendText, new object[] { text });
+                rtbResults.Invoke(_appendText, new object[] { text });
             }
         }
     }

@@ -109,7 +109,7 @@ namespace Refractor.Plugins.ILDecompiler.Tests
             AstViewer.TestPath = _testPath;
             Select("Shape", "Twice");
 
-            Control<Button>(viewer, "button1").PerformClick();
+            Control<Button>(viewer, "btnResetAll").PerformClick();
 
             Assert.Contains("return (x + x);", File.ReadAllText(Path.Combine(_testPath, "Release", "Shape_Twice.txt")));
             Assert.False(File.Exists(Path.Combine(_testPath, "Release", "Shape_Area.txt")));
@@ -124,7 +124,7 @@ namespace Refractor.Plugins.ILDecompiler.Tests
 
             Control<Button>(window, "btnRunTests").PerformClick();
 
-            string text = Control<RichTextBox>(window, "richTextBox1").Text;
+            string text = Control<RichTextBox>(window, "rtbResults").Text;
             Assert.Contains("Checking:" + typeof(Fixture).Assembly.GetName().Name, text);
             Assert.Contains("\tTest passed:PassingTest", text);
             Assert.Contains("\tTest failed:FailingTest\nexpected 4", text);
