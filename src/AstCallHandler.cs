@@ -21,9 +21,9 @@ namespace Refractor.Plugins.ILDecompiler
         /// constructors, otherwise the popped instance. The member is inserted at index 1. A member
         /// that is not a method leaves an empty call node.
         /// </summary>
-        public void HandleCall(int methodPtr)
+        public void HandleCall(int token)
         {
-            MemberInfo member = _mediator.ResolveHandler.ResolveMethod(methodPtr);
+            MemberInfo member = _mediator.ResolveHandler.ResolveMethod(token);
 
             AstNode node = new AstNode(AstNodeKind.Call);
             

@@ -17,17 +17,17 @@ namespace Refractor.Plugins.ILDecompiler
         /// Resolves the token in the current method's generic context; constructors pass no method
         /// type arguments.
         /// </summary>
-        public MemberInfo ResolveMember(int methodPtr)
+        public MemberInfo ResolveMember(int token)
         {
             MemberInfo member;
 
             if (_mediator.CurrentMethod is ConstructorInfo)
             {
-                member = _mediator.CurrentModule.ResolveMember(methodPtr, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), null);
+                member = _mediator.CurrentModule.ResolveMember(token, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), null);
             }
             else
             {
-                member = _mediator.CurrentModule.ResolveMember(methodPtr, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), _mediator.CurrentMethod.GetGenericArguments());
+                member = _mediator.CurrentModule.ResolveMember(token, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), _mediator.CurrentMethod.GetGenericArguments());
             }
 
             return member;
@@ -38,29 +38,29 @@ namespace Refractor.Plugins.ILDecompiler
         /// throws, so tokens that are not methods still resolve; a failure in the fallback is not
         /// caught.
         /// </summary>
-        public MemberInfo ResolveMethod(int methodPtr)
+        public MemberInfo ResolveMethod(int token)
         {
             MemberInfo member;
 
             try
             {
                 if(_mediator.CurrentMethod is ConstructorInfo){
-                    member = _mediator.CurrentModule.ResolveMethod(methodPtr, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), null);
+                    member = _mediator.CurrentModule.ResolveMethod(token, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), null);
                 }
                 else
                 {
-                    member = _mediator.CurrentModule.ResolveMethod(methodPtr, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), _mediator.CurrentMethod.GetGenericArguments());
+                    member = _mediator.CurrentModule.ResolveMethod(token, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), _mediator.CurrentMethod.GetGenericArguments());
                 }
             }
             catch
             {
                 if (_mediator.CurrentMethod is ConstructorInfo)
                 {
-                    member = _mediator.CurrentModule.ResolveMember(methodPtr, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), null);
+                    member = _mediator.CurrentModule.ResolveMember(token, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), null);
                 }
                 else
                 {
-                    member = _mediator.CurrentModule.ResolveMember(methodPtr, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), _mediator.CurrentMethod.GetGenericArguments());
+                    member = _mediator.CurrentModule.ResolveMember(token, _mediator.CurrentMethod.DeclaringType.GetGenericArguments(), _mediator.CurrentMethod.GetGenericArguments());
                 }
             }
 
@@ -70,9 +70,9 @@ namespace Refractor.Plugins.ILDecompiler
         /// <summary>
         /// Reads a string literal from the current module's metadata by token.
         /// </summary>
-        public string ResolveString(int stringPtr)
+        public string ResolveString(int token)
         {
-            string s = _mediator.CurrentModule.ResolveString(stringPtr);
+            string s = _mediator.CurrentModule.ResolveString(token);
             return s;
         }
     }
