@@ -72,8 +72,7 @@ namespace Refractor.Plugins.ILDecompiler
         /// </summary>
         public string ResolveString(int token)
         {
-            string s = _mediator.CurrentModule.ResolveString(token);
-            return s;
+            return _mediator.CurrentModule.ResolveString(token);
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Refractor.Plugins.ILDecompiler
 
             // Rebuilds and saves reference output for every method of the active method's type;
             // one failure is logged and the loop goes on.
-            TypeItem ti = ((TypeItem)(BaseItem)_activeItem.Parent);
+            TypeItem ti = (TypeItem)_activeItem.Parent;
             foreach (MethodItem mi in ti.Methods)
             {
                 try

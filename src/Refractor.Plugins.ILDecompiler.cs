@@ -442,7 +442,7 @@ namespace Refractor.Plugins.ILDecompiler
 
         byte ReadByte()
         {
-            return (byte)Data[Position++];
+            return Data[Position++];
         }
 
         #endregion
@@ -1329,9 +1329,8 @@ namespace Refractor.Plugins.ILDecompiler
             Dev.Log.ToFileAppend("Code=SFunc_0x72_ldstr");
             // The token is resolved to its string literal and wrapped in QuotedString, so it
             // prints quoted and is kept apart from names.
-            string tmp = _mediator.ResolveHandler.ResolveString(ReadInt32());
             AstNode anode = new AstNode(AstNodeKind.QuotedString);
-            anode.Add(tmp);
+            anode.Add(_mediator.ResolveHandler.ResolveString(ReadInt32()));
             _mediator.RunStack.Push(anode);
 		}
 
