@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection.Emit;
 
 namespace Refractor.Plugins.ILDecompiler
 {
@@ -137,9 +138,9 @@ namespace Refractor.Plugins.ILDecompiler
         {
             // idx is the state of the loop being built, not an earlier or enclosing one.
             BranchState bs = _stateStack[idx];
-            // Only applies when the instruction two bytes before the target is 0x2B; the loop
+            // Only applies when the instruction two bytes before the target is br.s; the loop
             // start then moves back to the position saved by the while hook.
-            if (_convertNextToWhile && _mediator.SwitchHandler.Data[jumpTo - 2] == 0x2B)
+            if (_convertNextToWhile && _mediator.SwitchHandler.Data[jumpTo - 2] == OpCodes.Br_S.Value)
             {
                 // A state whose node is not built yet is made a While by RipAndAdd instead.
                 if (bs.Node != null) bs.Node.Kind = AstNodeKind.While;

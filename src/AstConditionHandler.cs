@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection.Emit;
 
 namespace Refractor.Plugins.ILDecompiler
 {
@@ -68,11 +69,11 @@ namespace Refractor.Plugins.ILDecompiler
         }
 
         /// <summary>
-        /// Treats opcode values 21 to 35, 40 and 41 as loads.
+        /// Treats the constant loads, ldc.i4.m1 to ldc.r8, and call and calli as loads.
         /// </summary>
         private bool IsLoadInstr(int instr)
         {
-            if (instr >= 21 && instr <= 35 || instr == 40 || instr == 41)
+            if (instr >= OpCodes.Ldc_I4_M1.Value && instr <= OpCodes.Ldc_R8.Value || instr == OpCodes.Call.Value || instr == OpCodes.Calli.Value)
                 return true;
             else
                 return false;
