@@ -50,12 +50,12 @@ namespace Refractor.Plugins.ILDecompiler
         /// Removes the first hook with a matching callback; a list left with one entry collapses
         /// back to a bare hook.
         /// </summary>
-        public void RemoveHook(int position, DHook returnFunction)
+        public void RemoveHook(int position, DHook returnMethod)
         {
             object hookObj = _hookHash[position];
             if (hookObj is Hook)
             {
-                if (((Hook)hookObj).ReturnMethod == returnFunction)
+                if (((Hook)hookObj).ReturnMethod == returnMethod)
                 {
                     _hookHash[position] = null;
                 }
@@ -68,7 +68,7 @@ namespace Refractor.Plugins.ILDecompiler
                 List<Hook> hl = (List<Hook>)hookObj;
                 foreach (Hook h in hl)
                 {
-                    if (h.ReturnMethod == returnFunction)
+                    if (h.ReturnMethod == returnMethod)
                     {
                         found = h;
                         break;
